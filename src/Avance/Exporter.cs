@@ -448,8 +448,8 @@ namespace Formats.Avance
                   vtSegment = new VtSegment
                      (
                      chainage: Convert(profSegment.Chainage),
-                     elevation: Convert(profSegment.Height),
-                     grade: profSegment.Slope,
+                     height: Convert(profSegment.Height),
+                     slope: profSegment.Slope,
                      length: Convert(profSegment.Length)
                      );
                   break;
@@ -466,11 +466,11 @@ namespace Formats.Avance
                   break;
                // Circular profile arcs cannot be written; export stops with an exception tagged as
                // a profile element.
-               case XmlProfAlign.Segment.Kind.CircArc:
+               case XmlProfAlign.Segment.Kind.CircularArc:
                   NoConvertibleGeometryException circularArc   = new NoConvertibleGeometryException();
                   circularArc.Data.Add(NoConvertibleGeometryException.DataKey.DesignElement,
                                        NoConvertibleGeometryException.ElementDataValue.Profile);
-                  circularArc.Geometry = XmlProfAlign.Segment.Kind.CircArc.ToString();
+                  circularArc.Geometry = XmlProfAlign.Segment.Kind.CircularArc.ToString();
                   throw circularArc;
                default:
                   // Nothing to do

@@ -302,7 +302,7 @@ namespace Formats.GSI
                         vtSeg.Geometric = VtSegment.Element.Parabola;
                         vtSeg.Radius = segment.Parameter;
                         break;
-                    case XmlProfAlign.Segment.Kind.Circular:
+                    case XmlProfAlign.Segment.Kind.CircularArc:
                         vtSeg.Geometric = VtSegment.Element.CircularCurve;
                         vtSeg.Radius = segment.Radius;
                         break;

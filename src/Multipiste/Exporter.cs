@@ -29,7 +29,7 @@ namespace Formats.Multipiste
         {
             // Factor from metres into the chosen unit. It must be set before base.Export walks the
             // geometry, because every length passes through Convert.
-            _ConversionFactor = Units.GetFactor(units, Units.LinearUnit.METER);
+            _ConversionFactor = Units.GetFactor(units, Units.LinearUnit.Meter);
 
             base.Export(geometryCollection, units);
         }
