@@ -37,8 +37,9 @@ namespace Formats.GSI
         
         /// <summary>
         /// Chooses the conversion factor and GSI unit before the base walk so every segment written
-        /// afterwards uses them. Metric input is scaled to millimetres and imperial input to
-        /// inches; any other unit keeps the previous factor and unit.
+        /// afterwards uses them. Metric input is scaled to metres and imperial input to feet, which
+        /// NumericGSI writes in millimetre and 1/1000 ft words; any other unit keeps the previous
+        /// factor and unit.
         /// </summary>
         public override void Export(XmlGeometryCollection geometryCollection, Units.LinearUnit units)
         {
@@ -48,14 +49,14 @@ namespace Formats.GSI
                 case Units.LinearUnit.Centimeter: 
                 case Units.LinearUnit.Millimeter: 
                 case Units.LinearUnit.Data:
-                    _ConversionFactor = Units.GetFactor(units, Units.LinearUnit.Millimeter);
+                    _ConversionFactor = Units.GetFactor(units, Units.LinearUnit.Meter);
                     _Units = NumericGSI.Unit.Meter_mm;
                     break;
                 case Units.LinearUnit.Foot:
                 case Units.LinearUnit.Inch:
                 case Units.LinearUnit.Irish_Yard:
                 case Units.LinearUnit.Clarkes_Link:
-                    _ConversionFactor = Units.GetFactor(units, Units.LinearUnit.Inch);
+                    _ConversionFactor = Units.GetFactor(units, Units.LinearUnit.Foot);
                     _Units = NumericGSI.Unit.Foot;
                     break;
                 default:
@@ -76,6 +77,8 @@ namespace Formats.GSI
             if (_VtWriter != null)
                 _VtWriter.Close();
             _AlignmentName = alignment.Name;
+            // Each alignment counts its own segment lines and numbers its own continuation files.
+            _SegmentCount = _HzFilesCount = 0;
             // A writer is created only when the alignment has plan or profile data, so the element
             // handlers skip output for a missing part by testing for a null writer.
             if (alignment.CoordGeomCollection.Count > 0)
@@ -129,7 +132,7 @@ namespace Formats.GSI
             // base exporter.
             double station = double.IsNaN(xmlLine.StaStart) ? StaStart : xmlLine.StaStart;
             HzSegment segment = new HzSegment(_Units, Convert(station), Convert(startPoint.X), Convert(startPoint.Y));
-            _HzWriter.WriteLine(segment.ToString());
+            _HzWriter.WriteLine(segment.ToString(_Format));
             OnSegmentRead();
         }
 
@@ -145,7 +148,7 @@ namespace Formats.GSI
             // no separate direction field.
             if (!xmlCurve.Geometry.IsClockwise)
                 segment.Radius1 *= -1;
-            _HzWriter.WriteLine(segment.ToString());
+            _HzWriter.WriteLine(segment.ToString(_Format));
             OnSegmentRead();
             // A curve turning more than a half circle is split in two at its mid length, each half
             // written as its own curve line. For example, a 300 m arc starting at station 1000
@@ -159,7 +162,7 @@ namespace Formats.GSI
                 segment = new HzSegment(_Units, Convert(station), Convert(startPoint.X), Convert(startPoint.Y), Convert(xmlCurve.Geometry.Radius));
                 if (!xmlCurve.Geometry.IsClockwise)
                     segment.Radius1 *= -1;
-                _HzWriter.WriteLine(segment.ToString());
+                _HzWriter.WriteLine(segment.ToString(_Format));
                 OnSegmentRead();
             }
         }
@@ -205,7 +208,7 @@ namespace Formats.GSI
                 if (!spiral.IsClockwise)
                     segment.Radius1 *= -1;
             }
-            _HzWriter.WriteLine(segment.ToString());
+            _HzWriter.WriteLine(segment.ToString(_Format));
             OnSegmentRead();            
         }
 
@@ -220,14 +223,14 @@ namespace Formats.GSI
             MultipointLine geometry = ((XmlGeometry)xmlIrrLine).GetGeometry() as MultipointLine;
             double station = double.IsNaN(xmlIrrLine.StaStart) ? StaStart : xmlIrrLine.StaStart;
             HzSegment segment = new HzSegment(_Units, Convert(station), Convert(geometry[0].X), Convert(geometry[0].Y));
-            _HzWriter.WriteLine(segment.ToString());
+            _HzWriter.WriteLine(segment.ToString(_Format));
             for (int i = 1; i < geometry.List.Count - 1; i++)
             {
                 // The station advances by the distance between consecutive vertices, so the
                 // stations follow the polyline length.
                 station += geometry[i - 1].ClosestDistance(geometry[i], true);
                 segment = new HzSegment(_Units, Convert(station), Convert(geometry[i].X), Convert(geometry[i].Y));
-                _HzWriter.WriteLine(segment.ToString());
+                _HzWriter.WriteLine(segment.ToString(_Format));
                 _SegmentCount++;
                 // When the file fills in mid polyline, it is closed with an end-of-project line at
                 // the next vertex, so the new file starts where this one stops.
@@ -236,7 +239,7 @@ namespace Formats.GSI
                     segment = new HzSegment(_Units, Convert(station + geometry[i].ClosestDistance(geometry[i + 1], true)), 
                         Convert(geometry[i + 1].X), Convert(geometry[i + 1].Y));
                     segment.Geometric = HzSegment.Element.EndOfProject;
-                    _HzWriter.WriteLine(segment.ToString());
+                    _HzWriter.WriteLine(segment.ToString(_Format));
                     StartNewHzFile();
                 }
             }
@@ -280,7 +283,7 @@ namespace Formats.GSI
                     // converted like the other values.
                     HzSegment hzSeg = new HzSegment(_Units, Convert(CurrentSegment.StaStart + segment.Length), Convert(endPoint.X), Convert(endPoint.Y));
                     hzSeg.Geometric = HzSegment.Element.EndOfProject;
-                    _HzWriter.WriteLine(hzSeg.ToString());
+                    _HzWriter.WriteLine(hzSeg.ToString(_Format));
                 }
             }
         }
@@ -312,7 +315,7 @@ namespace Formats.GSI
                     default:
                         break;
                 }
-                _VtWriter.WriteLine(vtSeg);
+                _VtWriter.WriteLine(vtSeg.ToString(_Format));
             }
         }
 

@@ -181,6 +181,16 @@ namespace Formats.GSI
         /// <returns>A string with the current segment in .gsi format.</returns>
         public override string ToString()
         {
+            return ToString(BlockGSI.DataLeng.GSI16);
+        }
+
+        /// <summary>
+        /// Return GSI information string of the current Segment data in the given word length
+        /// </summary>
+        /// <param name="format">GSI8 or GSI16 words</param>
+        /// <returns>A string with the current segment in .gsi format.</returns>
+        public string ToString(BlockGSI.DataLeng format)
+        {
             NumericGSI station = new NumericGSI(11, _Units, Station) { Information = BlockGSI.EmptyInformation };
             TextGSI geometric = new TextGSI(71, string.Empty);
             NumericGSI param = new NumericGSI(72, _Units, double.NaN) { Information = BlockGSI.EmptyInformation };
@@ -237,6 +247,7 @@ namespace Formats.GSI
                 line.Add(param2);
             // Easting and northing always come last, after the optional second radius.
             line.Add(offAxis, offBase);
+            line.Format = format;
             return line.ToString();
         }
         #endregion

@@ -111,6 +111,16 @@ namespace Formats.GSI
         /// <returns>A string with the current pofile in .gsi format.</returns>
         public override string ToString()
         {
+            return ToString(BlockGSI.DataLeng.GSI16);
+        }
+
+        /// <summary>
+        /// Return GSI information string of the current Profile in the given word length
+        /// </summary>
+        /// <param name="format">GSI8 or GSI16 words</param>
+        /// <returns>A string with the current pofile in .gsi format.</returns>
+        public string ToString(BlockGSI.DataLeng format)
+        {
             // Blocks with WI 11 for station, 71 for element name, 72 for radius or parameter and
             // 83 for height; the radius block stays NaN unless the element is a curve or parabola.
             NumericGSI station = new NumericGSI(11, _Units, Station) { Information = BlockGSI.EmptyInformation };
@@ -139,6 +149,7 @@ namespace Formats.GSI
                     }
             }
             LineGSI line = new LineGSI(station, geometric, param, intersectionHeight);
+            line.Format = format;
             return line.ToString();
         }
         #endregion
