@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using SWDC;
 using SWDC.Geometry;
 using SWDC.LandXml;
 
@@ -48,6 +49,28 @@ namespace Formats.Tests
                     new CrLayer("Surface", new CrVertex(-3.5, 103.524), new CrVertex(0, 103.594), new CrVertex(3.5, 103.524)),
                     new CrLayer("Formation", new CrVertex(-4, 103.094), new CrVertex(0, 103.144), new CrVertex(4, 103.094))));
             return alignment;
+        }
+
+        /// <summary>
+        /// An alignment with the given plan elements only, stationed from 0.
+        /// </summary>
+        public static XmlAlignment Plan(string name, params XmlGeometry[] segments)
+        {
+            XmlAlignment alignment = new XmlAlignment(name, 0);
+            alignment.CoordGeomCollection.Add(new XmlCoordGeom(segments));
+            return alignment;
+        }
+
+        /// <summary>
+        /// Exports the alignments into a new folder and returns that folder.
+        /// </summary>
+        public static string Export(LandXmlExporter exporter, Units.LinearUnit units, params XmlAlignment[] alignments)
+        {
+            exporter.Folder = NewFolder();
+            XmlGeometryCollection geometries = new XmlGeometryCollection();
+            geometries.AddRange(alignments);
+            exporter.Export(geometries, units);
+            return exporter.Folder;
         }
 
         /// <summary>
