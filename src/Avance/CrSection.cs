@@ -159,6 +159,8 @@ namespace Formats.Avance
         {
             // Clearing first makes a second FromStream replace the layer rather than append to it.
             list.Clear();
+            // Skips the layer's mark that ToStream writes before its count.
+            reader.ReadChar();
             // A zero count leaves the layer empty; a negative count adds no points.
             int totPts = reader.ReadInt32();
 
