@@ -233,9 +233,8 @@ namespace Formats
             XmlIrregularLine xmlIrrLine = segment as XmlIrregularLine;
             if (xmlIrrLine != null)
             {
-               // An irregular line does not advance StaStart, so a later segment without its own
-               // station gets the chainage from before the irregular line.
                onIrregularLine(xmlIrrLine);
+               _StaStart += xmlIrrLine.Geometry.Length;
                continue; 
             }
 

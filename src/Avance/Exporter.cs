@@ -381,9 +381,11 @@ namespace Formats.Avance
             return;
 
          // Each pair of neighbouring points becomes its own straight element, written at once with
-         // its measured length.
+         // its measured length, after the held element, which ends where the irregular line starts.
          MultipointLine irrLine = xmlIrrLine.GetGeometry() as MultipointLine;
          double chainage = Double.IsNaN(xmlIrrLine.StaStart) ? StaStart : xmlIrrLine.StaStart;
+         WriteLastHzElement(chainage);
+         _LastSegment = null;
 
          // Stops one before the end because each step uses point i and i + 1; a line with fewer
          // than two points writes nothing.

@@ -119,7 +119,7 @@ namespace Formats.GSI
             base.onAlignmentEnd(alignment);
             if (_HzWriter == null)
                 return;
-            WriteLastPoint();
+            WriteLastPoint(true);
         }
 
         protected override void onLine(XmlLine xmlLine)
@@ -254,7 +254,7 @@ namespace Formats.GSI
             _SegmentCount++;
             if (_SegmentCount >= HzSegmentPerFile)
             {
-                WriteLastPoint();
+                WriteLastPoint(false);
                 StartNewHzFile();
             }
         }
@@ -271,7 +271,11 @@ namespace Formats.GSI
             _SegmentCount = 0;
         }
 
-        private void WriteLastPoint()
+        /// <summary>
+        /// Writes the end-of-project line at the end of the current element. walked tells if the
+        /// base walk has already moved the running station past that element.
+        /// </summary>
+        private void WriteLastPoint(bool walked)
         {
             ISegment segment = ((XmlGeometry)CurrentSegment).GetGeometry() as ISegment;
             if (segment != null)
@@ -279,9 +283,11 @@ namespace Formats.GSI
                 Point3D endPoint = segment.PointEnd;
                 if (endPoint != null)
                 {
-                    // The end station is the start station of the current element plus its length,
-                    // converted like the other values.
-                    HzSegment hzSeg = new HzSegment(_Units, Convert(CurrentSegment.StaStart + segment.Length), Convert(endPoint.X), Convert(endPoint.Y));
+                    // The end station is the start station of the current element plus its length;
+                    // without a station of its own, the running station at the element's end.
+                    double station = !double.IsNaN(CurrentSegment.StaStart) ? CurrentSegment.StaStart + segment.Length
+                        : walked ? StaStart : StaStart + segment.Length;
+                    HzSegment hzSeg = new HzSegment(_Units, Convert(station), Convert(endPoint.X), Convert(endPoint.Y));
                     hzSeg.Geometric = HzSegment.Element.EndOfProject;
                     _HzWriter.WriteLine(hzSeg.ToString(_Format));
                 }

@@ -182,6 +182,11 @@ namespace Formats.Multipiste
             MultipointLine  line = xmlIrrLine.GetGeometry() as MultipointLine;
             double  chainage = double.IsNaN(xmlIrrLine.StaStart) ? StaStart : xmlIrrLine.StaStart;
 
+            // The held element ends where the irregular line starts, and nothing stays held after it.
+            WriteLastHzElement(chainage);
+            _Line = string.Empty;
+            _LastChainage = double.NaN;
+
             // An irregular line is written immediately, as one straight per pair of consecutive
             // points, with lengths taken from the points. Its chainage advances by each piece's
             // length.

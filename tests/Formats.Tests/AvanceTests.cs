@@ -15,7 +15,7 @@ namespace Formats.Tests
         /// <summary>
         /// Reads every record of a file with the given reader.
         /// </summary>
-        static List<T> Read<T>(string folder, string file, Func<BinaryReader, T> record)
+        internal static List<T> Read<T>(string folder, string file, Func<BinaryReader, T> record)
         {
             List<T> records = new List<T>();
             using (BinaryReader reader = new BinaryReader(File.OpenRead(Path.Combine(folder, file))))

@@ -1,6 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using SWDC;
+using SWDC.Geometry;
 using SWDC.LandXml;
 using Xunit;
 
@@ -33,6 +36,27 @@ namespace Formats.Tests
                 Assert.Equal(expected[i], exporters[i].FileCollection);
                 Assert.Equal(expected[i].OrderBy(f => f), Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f));
             }
+        }
+        [Fact]
+        public void IrregularLineKeepsItsPlaceAndTheStationRunsOverIt()
+        {
+            XmlAlignment alignment = Alignments.Plan("Irr",
+                new XmlLine(new Line(new Point3D(0, 0, 0), new Point3D(0, 30, 0))) { StaStart = 0 },
+                new XmlIrregularLine(new MultipointLine(new Point3D(0, 30, 0), new Point3D(10, 40, 0), new Point3D(10, 60, 0))) { StaStart = 30 },
+                new XmlLine(new Line(new Point3D(10, 60, 0), new Point3D(10, 80, 0))));
+
+            string folder = Alignments.Export(new GSI.Exporter(), Units.LinearUnit.Meter, alignment);
+            Assert.Equal(new[] { "0 STRAIGHT 0 0", "30000 STRAIGHT 0 30000", "44142 STRAIGHT 10000 40000", "64142 STRAIGHT 10000 60000", "84142 EOP 10000 80000" },
+                File.ReadAllLines(Path.Combine(folder, "ALNIrr.gsi")).Skip(1).Select(l => string.Join(" ",
+                    new[] { "11", "71", "81", "82" }.Select(wi => Regex.Replace(GsiTests.Word(l, wi).Substring(7), "^0+(?=.)", "")))));
+
+            folder = Alignments.Export(new Avance.Exporter(), Units.LinearUnit.Meter, alignment);
+            Assert.Equal(new[] { "0 30", "30 14.142", "44.142 20", "64.142 20" },
+                AvanceTests.Read(folder, "Irr.PLA", r => new Avance.HzSegment(r)).Select(s => Math.Round(s.Chainage, 3) + " " + Math.Round(s.Length, 3)));
+
+            folder = Alignments.Export(new Multipiste.Exporter(), Units.LinearUnit.Meter, alignment);
+            Assert.Equal(new[] { "AO=0.0000;L=30.0000", "AO=30.0000;L=14.1421", "AO=44.1421;L=20.0000", "AO=64.1421;L=20.0000" },
+                File.ReadAllLines(Path.Combine(folder, "Irr.PTC")).Select(l => string.Join(";", l.Split(';').Skip(1).Take(2))));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Formats.Tests
         /// <summary>
         /// The word of a GSI line that starts with the given word index.
         /// </summary>
-        static string Word(string line, string wi)
+        internal static string Word(string line, string wi)
         {
             return line.TrimStart('*').Split(' ').Single(w => w.StartsWith(wi));
         }
@@ -96,7 +96,7 @@ namespace Formats.Tests
         [Fact]
         public void EachAlignmentStartsANewFileAfter199Segments()
         {
-            XmlAlignment a = Alignments.Plan("A", Straights(250)), b = Alignments.Plan("B", Straights(150));
+            XmlAlignment a = Alignments.Plan("A", Straights(250, false)), b = Alignments.Plan("B", Straights(150, true));
             Exporter exporter = new Exporter();
             string folder = Alignments.Export(exporter, Units.LinearUnit.Meter, a, b);
 
@@ -108,16 +108,18 @@ namespace Formats.Tests
             Assert.Equal(first[0], second[0]);
             Assert.Equal("11....+0000000000199000", Word(second[1], "11"));
             Assert.Equal(53, second.Length);
+            // A has no stations of its own: its end-of-project lines take the running station.
+            Assert.Equal("11....+0000000000250000", Word(second[52], "11"));
             Assert.Equal(152, Lines(folder, "ALNB.gsi").Length);
         }
 
         /// <summary>
-        /// Straights of 1 m northward, each with its own station.
+        /// Straights of 1 m northward, each with its own station if <paramref name="stationed" />.
         /// </summary>
-        static XmlGeometry[] Straights(int count)
+        static XmlGeometry[] Straights(int count, bool stationed)
         {
             return Enumerable.Range(0, count)
-                .Select(i => new XmlLine(new Line(new Point3D(0, i, 0), new Point3D(0, i + 1, 0))) { StaStart = i })
+                .Select(i => new XmlLine(new Line(new Point3D(0, i, 0), new Point3D(0, i + 1, 0))) { StaStart = stationed ? i : double.NaN })
                 .ToArray<XmlGeometry>();
         }
 

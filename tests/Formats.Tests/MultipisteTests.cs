@@ -35,19 +35,6 @@ namespace Formats.Tests
         }
 
         [Fact]
-        public void IrregularLineIsWrittenAtOnce()
-        {
-            XmlIrregularLine line = new XmlIrregularLine(new MultipointLine(new Point3D(0, 0, 0), new Point3D(0, 10, 0), new Point3D(10, 10, 0)));
-            string folder = Alignments.Export(new Exporter(), Units.LinearUnit.Meter, Alignments.Plan("I", line));
-
-            Assert.Equal(new[]
-            {
-                "D;AO=0.0000;L=10.0000;X=0.0000;Y=0.0000;G=0.0000",
-                "D;AO=10.0000;L=10.0000;X=0.0000;Y=10.0000;G=100.0000",
-            }, File.ReadAllLines(Path.Combine(folder, "I.PTC")));
-        }
-
-        [Fact]
         public void CrossSectionRowsStepAndArePadded()
         {
             XmlAlignment alignment = Alignments.Plan("X");
