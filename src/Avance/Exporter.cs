@@ -365,7 +365,7 @@ namespace Formats.Avance
                                       azimuth,
                                       Double.NaN,
                                       radius, // Curvature 
-                                      Math.Abs(spiral.Parameter));
+                                      Convert(Math.Abs(spiral.Parameter)));
       }
 
       /// <summary>
@@ -421,7 +421,7 @@ namespace Formats.Avance
             // The buffered element's length is the gap between its start chainage and the new one,
             // for example 250 minus 200 gives 50.
             double length = chainage - _LastChainage;
-            _LastSegment.Length = length;
+            _LastSegment.Length = Convert(length);
             _LastSegment.ToStream(_HzWriter, ++_HzElementCount);
          }
          // The new chainage becomes the start for the length of the next buffered element.
@@ -457,8 +457,7 @@ namespace Formats.Avance
                   break;
                case XmlProfAlign.Segment.Kind.Parabola:
                   double chainage = Convert(profSegment.Chainage);
-                  // Kept in its source units as read.
-                  double radius = profSegment.Parameter;    // The radius is written without unit conversion.
+                  double radius = Convert(profSegment.Parameter);
                   vtSegment = new VtSegment(
                      chainage, 
                      Convert(profSegment.Height),
@@ -499,7 +498,7 @@ namespace Formats.Avance
          if (_CrWriter == null || _CrSTDWriter == null)
             return;
 
-         CrSection section = new CrSection(crChainage.Chainage);
+         CrSection section = new CrSection(Convert(crChainage.Chainage));
          CrLayer crLayer;
 
          // Each layer is only read when its name is set; a chainage missing that layer adds
@@ -540,7 +539,7 @@ namespace Formats.Avance
       ///   The destination layer.
       /// </param>
       /// <param name = "crLayer">The source layer.</param>
-      private static void AddLayer(IList<CrSection.Point> layer, CrLayer crLayer)
+      private void AddLayer(IList<CrSection.Point> layer, CrLayer crLayer)
       {
          // A null layer leaves the destination list unchanged.
          if (crLayer == null)
@@ -555,7 +554,7 @@ namespace Formats.Avance
          for (int i = 1; i < crLayer.CrVertexCollection.Count; i++)
             AddVertex(layer, crLayer.CrVertexCollection[i].Offset, ref lastOffset, crLayer.CrVertexCollection[i].Height, ref lastHeight);
          //Colocar na coleção o último ponto.
-         layer.Add(new CrSection.Point(lastOffset, lastHeight, 0));
+         layer.Add(new CrSection.Point(Convert(lastOffset), Convert(lastHeight), 0));
       }
 
 
@@ -573,7 +572,7 @@ namespace Formats.Avance
       ///   Elevação do novo vértice.
       /// </param>
       /// <param name = "lastHeight">Elevação do último vértice.</param>
-      private static void AddVertex(ICollection<CrSection.Point> layer,
+      private void AddVertex(ICollection<CrSection.Point> layer,
                                     double offset, ref double lastOffset,
                                     double height, ref double lastHeight)
       {
@@ -589,7 +588,7 @@ namespace Formats.Avance
             slope = 10000;
 
          // The point stored is the previous vertex, with the grade from it to the new one.
-         layer.Add(new CrSection.Point(lastOffset, lastHeight, slope));
+         layer.Add(new CrSection.Point(Convert(lastOffset), Convert(lastHeight), slope));
          lastHeight = height;
          lastOffset = offset;
       }

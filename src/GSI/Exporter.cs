@@ -203,8 +203,7 @@ namespace Formats.GSI
             {
                 segment = new HzSegment(_Units, Convert(station), Convert(startPoint.X), Convert(startPoint.Y));
                 segment.Geometric = double.IsPositiveInfinity(spiral.RadiusStart) ? HzSegment.Element.SpiralIn : HzSegment.Element.SpiralOut;
-                // The parameter is stored without Convert, unlike the radii above.
-                segment.Radius1 = spiral.Parameter;
+                segment.Radius1 = Convert(spiral.Parameter);
                 if (!spiral.IsClockwise)
                     segment.Radius1 *= -1;
             }
@@ -300,8 +299,7 @@ namespace Formats.GSI
                 return;
             foreach (XmlProfAlign.Segment segment in profAlign)
             {
-                // Chainage and height are written without Convert, unlike the horizontal values.
-                VtSegment vtSeg = new VtSegment(_Units, segment.Chainage, segment.Height);
+                VtSegment vtSeg = new VtSegment(_Units, Convert(segment.Chainage), Convert(segment.Height));
                 switch (segment.SegmentType)
                 {
                     case XmlProfAlign.Segment.Kind.Line:
@@ -309,11 +307,11 @@ namespace Formats.GSI
                         break;
                     case XmlProfAlign.Segment.Kind.Parabola:
                         vtSeg.Geometric = VtSegment.Element.Parabola;
-                        vtSeg.Radius = segment.Parameter;
+                        vtSeg.Radius = Convert(segment.Parameter);
                         break;
                     case XmlProfAlign.Segment.Kind.CircularArc:
                         vtSeg.Geometric = VtSegment.Element.CircularCurve;
-                        vtSeg.Radius = segment.Radius;
+                        vtSeg.Radius = Convert(segment.Radius);
                         break;
                     case XmlProfAlign.Segment.Kind.EndOfProfile:
                         vtSeg.Geometric = VtSegment.Element.EndOfProject;

@@ -163,8 +163,8 @@ namespace Formats.Multipiste
             // sign of R follows the turn direction: negative when clockwise.
             double  radius = (clothoid.IsClockwise ? -1.0 : 1.0) * Convert(double.IsPositiveInfinity(clothoid.RadiusStart) ? 0 : clothoid.RadiusStart);
             // A is negative when the radius decreases along the spiral, and the sign is flipped
-            // again for an anticlockwise turn. A is not passed through Convert.
-            double  parameter = (clothoid.RadiusEnd < clothoid.RadiusStart ? -1.0 : 1.0) * clothoid.Parameter
+            // again for an anticlockwise turn.
+            double  parameter = (clothoid.RadiusEnd < clothoid.RadiusStart ? -1.0 : 1.0) * Convert(clothoid.Parameter)
                                 * (clothoid.IsClockwise ? 1.0 : -1.0);
 
             WriteLastHzElement(chainage);
@@ -224,11 +224,11 @@ namespace Formats.Multipiste
                         {
                             double  chainage = Convert(segment.Chainage);
                             double  height = Convert(segment.Height);
-                            double  parameter = segment.Parameter;
+                            double  parameter = Convert(segment.Parameter);
 
                             // SJ and ZJ locate the parabola's vertex, the point where the slope is
                             // zero. For example, chainage 100, slope 0.02 and parameter 1000 give
-                            // SJ = 80 and ZJ = height − 0.2. The parameter is used unconverted.
+                            // SJ = 80 and ZJ = height − 0.2.
                             line = string.Format(NumberFormatInfo.InvariantInfo, VtParabolaFormat, chainage, Convert(segment.Length),
                                         height, segment.Slope * 100, parameter, chainage - parameter * segment.Slope, height - parameter * 0.5 * segment.Slope * segment.Slope);
                         }
@@ -341,7 +341,7 @@ namespace Formats.Multipiste
                 double  length = chainage - _LastChainage;
                 // For example, a line held at chainage 120 and followed by an element at 185.5 is
                 // written with L=65.5000.
-                string  text = _Line.Replace(LengthMark, length.ToString("F4", NumberFormatInfo.InvariantInfo));
+                string  text = _Line.Replace(LengthMark, Convert(length).ToString("F4", NumberFormatInfo.InvariantInfo));
                 _HzWriter.WriteLine(text);
             }
 
@@ -495,8 +495,7 @@ namespace Formats.Multipiste
         #endregion
 
         /// <summary>
-        /// Converts a length in metres into the output unit. It is not applied to slopes, angles or
-        /// spiral parameters.
+        /// Converts a length from the input's unit into metres. It is not applied to slopes or angles.
         /// </summary>
         private double  Convert(double value)
         {

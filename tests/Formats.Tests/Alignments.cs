@@ -16,17 +16,18 @@ namespace Formats.Tests
         /// right-hand curve of 300 m over 120 m, a clothoid out (60 m) and a straight of 100 m; a
         /// profile from 100 m at 0 by +2 % to a parabola of 100 m at 200 (104 m), then -1.25 % to
         /// 101 m at 440; cross sections at 50 and 200 with a "Surface" and a "Formation" layer.
-        /// Stations are left to the running station unless <paramref name="withStations" />.
+        /// Stations are left to the running station unless <paramref name="withStations" />; every
+        /// length is multiplied by <paramref name="k" />.
         /// </summary>
-        public static XmlAlignment Road(string name, bool withStations = true)
+        public static XmlAlignment Road(string name, bool withStations = true, double k = 1)
         {
-            Line straightIn = new Line(new Point3D(1000, 2000, 0), new Point3D(1000, 2100, 0));
-            Clothoid spiralIn = new Clothoid(straightIn.PointEnd, 0, 60, double.PositiveInfinity, 300, true);
-            CircularArc curve = new CircularArc(spiralIn.PointEnd, spiralIn.CalcDirectionAtDist(60), 300, 120, true);
-            Clothoid spiralOut = new Clothoid(curve.PointEnd, curve.CalcDirectionAtDist(120), 60, 300, double.PositiveInfinity, true);
-            double azimuth = spiralOut.CalcDirectionAtDist(60);
+            Line straightIn = new Line(new Point3D(1000 * k, 2000 * k, 0), new Point3D(1000 * k, 2100 * k, 0));
+            Clothoid spiralIn = new Clothoid(straightIn.PointEnd, 0, 60 * k, double.PositiveInfinity, 300 * k, true);
+            CircularArc curve = new CircularArc(spiralIn.PointEnd, spiralIn.CalcDirectionAtDist(60 * k), 300 * k, 120 * k, true);
+            Clothoid spiralOut = new Clothoid(curve.PointEnd, curve.CalcDirectionAtDist(120 * k), 60 * k, 300 * k, double.PositiveInfinity, true);
+            double azimuth = spiralOut.CalcDirectionAtDist(60 * k);
             Point3D start = spiralOut.PointEnd;
-            Line straightOut = new Line(start, new Point3D(start.X + 100 * Math.Sin(azimuth), start.Y + 100 * Math.Cos(azimuth), 0));
+            Line straightOut = new Line(start, new Point3D(start.X + 100 * k * Math.Sin(azimuth), start.Y + 100 * k * Math.Cos(azimuth), 0));
 
             XmlSegment[] segments =
             {
@@ -35,19 +36,19 @@ namespace Formats.Tests
             };
             double[] stations = { 0, 100, 160, 280, 340 };
             for (int i = 0; withStations && i < segments.Length; i++)
-                segments[i].StaStart = stations[i];
+                segments[i].StaStart = stations[i] * k;
 
             XmlAlignment alignment = new XmlAlignment(name, 0);
             alignment.CoordGeomCollection.Add(new XmlCoordGeom(segments));
             alignment.ProfileCollection.Add(new XmlProfile(new XmlProfAlign(
-                new XmlPVI(0, 100), new XmlParaCurve(200, 104, 100), new XmlPVI(440, 101))));
+                new XmlPVI(0, 100 * k), new XmlParaCurve(200 * k, 104 * k, 100 * k), new XmlPVI(440 * k, 101 * k))));
             alignment.CrossSects = new XmlCrossSects(
-                new CrChainage(50,
-                    new CrLayer("Surface", new CrVertex(-3.5, 100.93), new CrVertex(0, 101), new CrVertex(3.5, 100.93)),
-                    new CrLayer("Formation", new CrVertex(-4, 100.5), new CrVertex(0, 100.55), new CrVertex(4, 100.5))),
-                new CrChainage(200,
-                    new CrLayer("Surface", new CrVertex(-3.5, 103.524), new CrVertex(0, 103.594), new CrVertex(3.5, 103.524)),
-                    new CrLayer("Formation", new CrVertex(-4, 103.094), new CrVertex(0, 103.144), new CrVertex(4, 103.094))));
+                new CrChainage(50 * k,
+                    new CrLayer("Surface", new CrVertex(-3.5 * k, 100.93 * k), new CrVertex(0, 101 * k), new CrVertex(3.5 * k, 100.93 * k)),
+                    new CrLayer("Formation", new CrVertex(-4 * k, 100.5 * k), new CrVertex(0, 100.55 * k), new CrVertex(4 * k, 100.5 * k))),
+                new CrChainage(200 * k,
+                    new CrLayer("Surface", new CrVertex(-3.5 * k, 103.524 * k), new CrVertex(0, 103.594 * k), new CrVertex(3.5 * k, 103.524 * k)),
+                    new CrLayer("Formation", new CrVertex(-4 * k, 103.094 * k), new CrVertex(0, 103.144 * k), new CrVertex(4 * k, 103.094 * k))));
             return alignment;
         }
 

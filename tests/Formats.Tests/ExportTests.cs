@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -57,6 +58,34 @@ namespace Formats.Tests
             folder = Alignments.Export(new Multipiste.Exporter(), Units.LinearUnit.Meter, alignment);
             Assert.Equal(new[] { "AO=0.0000;L=30.0000", "AO=30.0000;L=14.1421", "AO=44.1421;L=20.0000", "AO=64.1421;L=20.0000" },
                 File.ReadAllLines(Path.Combine(folder, "Irr.PTC")).Select(l => string.Join(";", l.Split(';').Skip(1).Take(2))));
+        }
+
+        [Fact]
+        public void CentimetresAreWrittenAsTheSameMetres()
+        {
+            Func<LandXmlExporter, string>[] exports =
+            {
+                e => Alignments.Export(e, Units.LinearUnit.Meter, Alignments.Road("R")),
+                e => Alignments.Export(e, Units.LinearUnit.Centimeter, Alignments.Road("R", k: 100)),
+            };
+            string[] gsi = exports.Select(export => export(new GSI.Exporter())).ToArray();
+            string[] multipiste = exports.Select(export => export(new Multipiste.Exporter())).ToArray();
+            foreach (string file in new[] { "ALNR.gsi", "PRFR.gsi" })
+                Assert.Equal(File.ReadAllLines(Path.Combine(gsi[0], file)), File.ReadAllLines(Path.Combine(gsi[1], file)));
+            foreach (string file in new[] { "R.PTC", "R.LON" })
+                Assert.Equal(File.ReadAllLines(Path.Combine(multipiste[0], file)), File.ReadAllLines(Path.Combine(multipiste[1], file)));
+
+            // Every value of the Avance records; a spiral leaving a straight has the radius 0.001 in the input's unit.
+            List<double>[] avance = exports.Select(export => export(new Avance.Exporter { FRLLayer = "Surface" })).Select(folder =>
+                AvanceTests.Read(folder, "R.PLA", r => new Avance.HzSegment(r))
+                    .SelectMany(s => new[] { s.Chainage, s.X, s.Y, s.Azimuth, s.Length, s.Parameter, Math.Abs(s.Radius) < 0.01 ? 0 : s.Radius })
+                .Concat(AvanceTests.Read(folder, "R.ALZ", r => new Avance.VtSegment(r)).SelectMany(s => new[] { s.Chainage, s.Height, s.Slope, s.Parameter, s.Length }))
+                .Concat(AvanceTests.Read(folder, "R.SCT", r => new Avance.CrSection(r))
+                    .SelectMany(s => s.Rasante.SelectMany(p => new[] { p.Offset, p.Height, p.Slope }).Concat(new[] { s.Chainage })))
+                .Concat(AvanceTests.Read(folder, "R.STD", r => new[] { r.ReadDouble(), r.ReadInt32() }).SelectMany(v => v)).ToList()).ToArray();
+            Assert.Equal(avance[0].Count, avance[1].Count);
+            for (int i = 0; i < avance[0].Count; i++)
+                Assert.Equal(avance[0][i], avance[1][i], 6);
         }
     }
 }
