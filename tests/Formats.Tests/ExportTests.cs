@@ -38,6 +38,7 @@ namespace Formats.Tests
                 Assert.Equal(expected[i].OrderBy(f => f), Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f));
             }
         }
+
         [Fact]
         public void IrregularLineKeepsItsPlaceAndTheStationRunsOverIt()
         {
