@@ -68,6 +68,10 @@ namespace Formats
             {
                 exceptionMessage = ex.Message;
             }
+            catch (IOException ex)
+            {
+                exceptionMessage = ex.Message;
+            }
             catch (NotSupportedException ex)
             {
                 exceptionMessage = ex.Message;
@@ -112,6 +116,10 @@ namespace Formats
                 exceptionMessage = ex.Message;
             }
             catch (DirectoryNotFoundException ex)
+            {
+                exceptionMessage = ex.Message;
+            }
+            catch (IOException ex)
             {
                 exceptionMessage = ex.Message;
             }
