@@ -76,6 +76,7 @@ namespace Formats.GSI
                 _HzWriter.Close();
             if (_VtWriter != null)
                 _VtWriter.Close();
+            _HzWriter = _VtWriter = null;
             _AlignmentName = alignment.Name;
             // Each alignment counts its own segment lines and numbers its own continuation files.
             _SegmentCount = _HzFilesCount = 0;

@@ -8,13 +8,10 @@ namespace Formats.GSI
     public class HzSegment
     {
         #region Private Members
-        /// <summary>
-        /// _CrossSection is never written; the cross-section block on the line is always empty.
-        /// </summary>
         double _Station, _Easting, _Northing, _Radius1, _Radius2;
         Element _Geometric;
         NumericGSI.Unit _Units;
-        string _CrossSection;
+        string _CrossSection = string.Empty;
         #endregion
 
         #region Geometric elements name strings
@@ -197,7 +194,7 @@ namespace Formats.GSI
             // The WI 74 block is added only when Radius2 is set, which only CurveIn and CurveOut
             // do, so other lines keep the same block layout.
             NumericGSI param2 = new NumericGSI(74, _Units, double.NaN) { Information = BlockGSI.EmptyInformation, Data = double.NaN };
-            TextGSI crossSection = new TextGSI(73, string.Empty);
+            TextGSI crossSection = new TextGSI(73, CrossSection);
             NumericGSI offAxis = new NumericGSI(81, _Units, Easting) { InputMode = NumericGSI.ImputMode.Manual };
             NumericGSI offBase = new NumericGSI(82, _Units, Northing) { InputMode = NumericGSI.ImputMode.Manual };
             LineGSI line;

@@ -97,10 +97,13 @@ namespace Formats.Tests
         public void EachAlignmentStartsANewFileAfter199Segments()
         {
             XmlAlignment a = Alignments.Plan("A", Straights(250, false)), b = Alignments.Plan("B", Straights(150, true));
+            // An alignment with a profile only, after one with a plan, writes its profile alone.
+            XmlAlignment c = new XmlAlignment("C", 0);
+            c.ProfileCollection.Add(new XmlProfile(new XmlProfAlign(new XmlPVI(0, 100), new XmlPVI(100, 100))));
             Exporter exporter = new Exporter();
-            string folder = Alignments.Export(exporter, Units.LinearUnit.Meter, a, b);
+            string folder = Alignments.Export(exporter, Units.LinearUnit.Meter, a, b, c);
 
-            Assert.Equal(new[] { "ALNA.gsi", "ALNA_01.gsi", "ALNB.gsi" }, exporter.FileCollection);
+            Assert.Equal(new[] { "ALNA.gsi", "ALNA_01.gsi", "ALNB.gsi", "PRFC.gsi" }, exporter.FileCollection);
             string[] first = Lines(folder, "ALNA.gsi"), second = Lines(folder, "ALNA_01.gsi");
             Assert.Equal(201, first.Length);
             Assert.Equal("11....+0000000000199000", Word(first[200], "11"));
@@ -173,6 +176,9 @@ namespace Formats.Tests
             line.Format = BlockGSI.DataLeng.GSI8;
             line.Add(new NumericGSI(72, double.NaN));
             Assert.Equal("41....+00000JOB 11...0+00012500 72....+00000NON ", line.ToString());
+
+            // A segment's cross-section name fills its WI 73 word.
+            Assert.Equal("73....+0000000000000CS1", Word(new HzSegment(NumericGSI.Unit.Meter_mm, 0, 0, 0) { CrossSection = "CS1" }.ToString(), "73"));
         }
     }
 }
