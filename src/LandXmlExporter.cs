@@ -111,6 +111,8 @@ namespace Formats
          // it from the first GeometryProcessed event on.
          _GeometryCount = geometryCollection.Count;
          _GeometriesRead = 0;
+         // A cancel stops only the export it was called in.
+         _IsCanceled = false;
 
          // Visits each top-level geometry once, in collection order; an empty collection raises no
          // GeometryProcessed event.
@@ -139,7 +141,7 @@ namespace Formats
       public void Cancel()
       {
          // Only sets a flag; the export loop and onAlignment read it at their next check, and
-         // nothing here clears it again.
+         // the next Export clears it.
          _IsCanceled = true;
       }
 

@@ -43,6 +43,11 @@ namespace Formats.Tests
             Assert.True(exporter.IsCanceled);
             Assert.Equal(1, exporter.GeometriesRead);
             Assert.Equal(new[] { "ALNA.gsi" }, exporter.FileCollection);
+
+            // The next export starts afresh and is cancelled in its turn.
+            string folder = Alignments.Export(exporter, Units.LinearUnit.Meter, Straight("C"), Straight("D"));
+            Assert.Equal(1, exporter.GeometriesRead);
+            Assert.Equal(new[] { Path.Combine(folder, "ALNC.gsi") }, Directory.GetFiles(folder));
         }
 
         [Fact]
