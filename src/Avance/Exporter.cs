@@ -157,6 +157,8 @@ namespace Formats.Avance
             _VtWriter.Close();
          if (_CrWriter != null)
             _CrWriter.Close();
+         // Each .PLA file numbers its elements from one.
+         _HzElementCount = 0;
 
          // A .PLA file is only made when the alignment has horizontal geometry; otherwise
          // _HzWriter stays null and every horizontal handler returns early.
@@ -181,14 +183,16 @@ namespace Formats.Avance
             filename = String.Format("{0}.STD", alignment.Name);
             _CrSTDWriter = Files.CreateBinary(filename);
          }
-         // The finally block closes and clears the writers even when a handler throws, such as for
-         // an unsupported spiral or profile arc.
+         // The finally block closes and clears the writers, and drops any held element, even when a
+         // handler throws, such as for an unsupported spiral or profile arc.
          try
          {
             base.onAlignment(alignment);
          }
          finally
          {
+            _LastChainage = Double.NaN;
+            _LastSegment = null;
             if (_HzWriter != null)
             {
                _HzWriter.Close();

@@ -28,7 +28,7 @@ namespace Formats.Tests
         public void RoadIsWrittenAndReadBack()
         {
             Exporter exporter = new Exporter { FRLLayer = "Surface", FormationLayer = "Formation" };
-            string folder = Alignments.Export(exporter, Units.LinearUnit.Meter, Alignments.Road("R1"));
+            string folder = Alignments.Export(exporter, Units.LinearUnit.Meter, Alignments.Road("R1"), Alignments.Road("R2"));
 
             List<HzSegment> pla = Read(folder, "R1.PLA", r => new HzSegment(r));
             Assert.Equal(new double[] { 0, 100, 160, 280, 340 }, pla.Select(s => s.Chainage));
@@ -38,6 +38,8 @@ namespace Formats.Tests
             Assert.Equal(new[] { 0, 0.001, 300, 300, 0 }, pla.Select(s => s.Radius));
             Assert.Equal(new[] { 0, 134.164, 0, 134.164, 0 }, pla.Select(s => Math.Round(s.Parameter, 3)));
             Assert.Equal("Ch:0.000 X:1000.0000 Y:2000.0000 Az:0.0000 R:0.000 A:0.000 L:100.000", pla[0].ToString());
+            // Each file numbers its records from one.
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Read(folder, "R2.PLA", r => { int n = r.ReadInt32(); r.ReadBytes(56); return n; }));
 
             List<VtSegment> alz = Read(folder, "R1.ALZ", r => new VtSegment(r));
             Assert.Equal(new[] { "Ch:0.000 Z:100.0000 SL:0.0200 Param:0.0000 L:150.000",
@@ -95,9 +97,15 @@ namespace Formats.Tests
             Assert.Equal(NoConvertibleGeometryException.ElementDataValue.Profile, e.Data[NoConvertibleGeometryException.DataKey.DesignElement]);
 
             XmlSpiral spiral = new XmlSpiral(new Clothoid(new Point3D(0, 0, 0), 0, 50, double.PositiveInfinity, 200, true), XmlSpiral.SpiralType.Bloss);
-            e = Assert.Throws<NoConvertibleGeometryException>(() => Alignments.Export(new Exporter(), Units.LinearUnit.Meter, Alignments.Plan("X", spiral)));
+            Exporter exporter = new Exporter();
+            XmlLine before = new XmlLine(new Line(new Point3D(0, -10, 0), new Point3D(0, 0, 0)));
+            e = Assert.Throws<NoConvertibleGeometryException>(() => Alignments.Export(exporter, Units.LinearUnit.Meter, Alignments.Plan("X", before, spiral)));
             Assert.Equal("Bloss", e.Geometry);
             Assert.Equal(NoConvertibleGeometryException.ElementDataValue.CoordGeom, e.Data[NoConvertibleGeometryException.DataKey.DesignElement]);
+
+            // The line held before the refused spiral does not reach the next export.
+            string folder = Alignments.Export(exporter, Units.LinearUnit.Meter, Alignments.Plan("Y", new XmlLine(new Line(new Point3D(5, 5, 0), new Point3D(5, 25, 0)))));
+            Assert.Equal(new double[] { 20 }, Read(folder, "Y.PLA", r => new HzSegment(r)).Select(s => s.Length));
         }
     }
 }
