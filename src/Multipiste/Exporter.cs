@@ -36,6 +36,7 @@ namespace Formats.Multipiste
         protected override void onAlignment(XmlAlignment alignment)
         {
             _AlignmentName = alignment.Name;
+            _ProfAlign = null;
 
             // Writers left open from a previous alignment are closed before this alignment's files
             // are created.
@@ -59,43 +60,50 @@ namespace Formats.Multipiste
                 _VtWriter = Files.CreateText(fileName);
             }
 
-            base.onAlignment(alignment);
-
-            // Flushes the last held element. No further element follows it, so its end chainage is
-            // taken as its start plus the length of the current segment.
-            if (!string.IsNullOrEmpty(_Line))
+            // The finally block closes the files and clears the held element even when an element
+            // is refused.
+            try
             {
-                XmlSegment  current = CurrentSegment;
-                if (current != null)
+                base.onAlignment(alignment);
+
+                // Flushes the last held element. No further element follows it, so its end
+                // chainage is taken as its start plus the length of the current segment.
+                if (!string.IsNullOrEmpty(_Line))
                 {
-                    ISegment  segment = current.GetGeometry() as ISegment;
-                    if (segment != null)
+                    XmlSegment  current = CurrentSegment;
+                    if (current != null)
                     {
-                        double  chainage = _LastChainage + segment.Length;
-                        WriteLastHzElement(chainage);
+                        ISegment  segment = current.GetGeometry() as ISegment;
+                        if (segment != null)
+                        {
+                            double  chainage = _LastChainage + segment.Length;
+                            WriteLastHzElement(chainage);
+                        }
                     }
                 }
             }
+            finally
+            {
+                // Resets the deferred state so that the next alignment does not write a stale
+                // element or measure from this alignment's chainage.
+                _Line = string.Empty;
+                _LastChainage = double.NaN;
 
-            // Resets the deferred state so that the next alignment does not write a stale element
-            // or measure from this alignment's chainage.
-            _Line = string.Empty;
-            _LastChainage = double.NaN;
-
-            if (_HzWriter != null)
-            {
-                _HzWriter.Close();
-                _HzWriter = null;
-            }
-            if (_VtWriter != null)
-            {
-                _VtWriter.Close();
-                _VtWriter = null;
-            }
-            if (_CrWriter != null)
-            {
-                _CrWriter.Close();
-                _CrWriter = null;
+                if (_HzWriter != null)
+                {
+                    _HzWriter.Close();
+                    _HzWriter = null;
+                }
+                if (_VtWriter != null)
+                {
+                    _VtWriter.Close();
+                    _VtWriter = null;
+                }
+                if (_CrWriter != null)
+                {
+                    _CrWriter.Close();
+                    _CrWriter = null;
+                }
             }
         }
         protected override void onLine(XmlLine xmlLine)
@@ -203,12 +211,12 @@ namespace Formats.Multipiste
 
         protected override void onProfAlign(XmlProfAlign profAlign)
         {
+            // Kept for WriteChainage, which needs profile heights when cross sections are
+            // processed, even when no .LON file could be created.
+            _ProfAlign = profAlign;
+
             if (_VtWriter == null)
                 return;
-
-            // Kept for WriteChainage, which needs profile heights when cross sections are
-            // processed.
-            _ProfAlign = profAlign;
 
             foreach (XmlProfAlign.Segment   segment in profAlign)
             {
@@ -364,8 +372,9 @@ namespace Formats.Multipiste
 
         private void WriteChainage(CrossSectionLayers.ChainageInfo chainage, IList<string> lines, out int countLeft, out int countRight)
         {
-            double  profHeight = _ProfAlign.GetHeightAtChainage(chainage.Chainage);
             double  layerHeight = LayerHeight(chainage);
+            // Without a profile the slopes are measured from the layer's own height at the axis.
+            double  profHeight = (_ProfAlign == null) ? layerHeight : _ProfAlign.GetHeightAtChainage(chainage.Chainage);
 
             // An extra point just off the axis (±0.001) is added when the layer height at the axis
             // differs from the profile height by more than 2 mm, or when there are two or more

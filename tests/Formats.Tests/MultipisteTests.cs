@@ -45,7 +45,10 @@ namespace Formats.Tests
                     new CrLayer("top", new CrVertex(-5, 99.9), new CrVertex(0, 100), new CrVertex(5, 99.9)),
                     new CrLayer("sub", new CrVertex(-4, 99.5), new CrVertex(4, 99.5))),
                 new CrChainage(30, new CrLayer("top", new CrVertex(0, 100), new CrVertex(-2, 99.98))));
-            string folder = Alignments.Export(new Exporter(), Units.LinearUnit.Meter, alignment);
+            // The same sections without a profile, after it: slopes run from the layer's own axis.
+            XmlAlignment noProfile = Alignments.Plan("Y");
+            noProfile.CrossSects = alignment.CrossSects;
+            string folder = Alignments.Export(new Exporter(), Units.LinearUnit.Meter, alignment, noProfile);
 
             // Chainages in order; each side padded to its largest count with 0.001 long points
             // repeating the last slope, or 0 where the row has none.
@@ -64,6 +67,11 @@ namespace Formats.Tests
                 "P;L=GAUCHE;PMDEV=10.0000;TPC=non;D1=0.0010;P1=-50000.0000;D2=3.9990;P2=0.0000;N=2",
                 "P;L=DROITE;PMDEV=10.0000;TPC=non;D1=0.0010;P1=-50000.0000;D2=3.9990;P2=0.0000;N=2",
             }, File.ReadAllLines(Path.Combine(folder, "XSUB.PRO")));
+            Assert.Equal(new[]
+            {
+                "P;L=GAUCHE;PMDEV=10.0000;TPC=non;D1=4.0000;P1=0.0000;N=1",
+                "P;L=DROITE;PMDEV=10.0000;TPC=non;D1=4.0000;P1=0.0000;N=1",
+            }, File.ReadAllLines(Path.Combine(folder, "YSUB.PRO")));
         }
 
         [Fact]
@@ -75,8 +83,14 @@ namespace Formats.Tests
                 () => Alignments.Export(new Exporter(), Units.LinearUnit.Meter, arc)).Geometry);
 
             XmlSpiral spiral = new XmlSpiral(new Clothoid(new Point3D(0, 0, 0), 0, 50, double.PositiveInfinity, 200, true), XmlSpiral.SpiralType.Sinusoid);
+            Exporter exporter = new Exporter();
+            XmlLine before = new XmlLine(new Line(new Point3D(0, -10, 0), new Point3D(0, 0, 0)));
             Assert.Equal("Sinusoid", Assert.Throws<NoConvertibleGeometryException>(
-                () => Alignments.Export(new Exporter(), Units.LinearUnit.Meter, Alignments.Plan("S", spiral))).Geometry);
+                () => Alignments.Export(exporter, Units.LinearUnit.Meter, Alignments.Plan("S", before, spiral))).Geometry);
+
+            // The line held before the refused spiral does not reach the next export.
+            string folder = Alignments.Export(exporter, Units.LinearUnit.Meter, Alignments.Plan("T", new XmlLine(new Line(new Point3D(5, 5, 0), new Point3D(5, 25, 0)))));
+            Assert.Equal(new[] { "D;AO=0.0000;L=20.0000;X=5.0000;Y=5.0000;G=0.0000" }, File.ReadAllLines(Path.Combine(folder, "T.PTC")));
         }
     }
 }
