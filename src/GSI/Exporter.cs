@@ -156,8 +156,7 @@ namespace Formats.GSI
             // gives a second line at station 1150.
             if (xmlCurve.Geometry.AngleCentral > Math.PI)
             {
-                const double Half = 0.5;
-                double stepLen = xmlCurve.Geometry.Length * Half;
+                double stepLen = xmlCurve.Geometry.Length / 2;
                 station += stepLen;
                 startPoint = xmlCurve.Geometry.ComputePointAlong(stepLen);
                 segment = new HzSegment(_Units, Convert(station), Convert(startPoint.X), Convert(startPoint.Y), Convert(xmlCurve.Geometry.Radius));
@@ -183,7 +182,7 @@ namespace Formats.GSI
                 throw exception;
             }
             Point3D startPoint = xmlSpiral.Geometry.PointStart;
-            Clothoid spiral = ((XmlGeometry)xmlSpiral).GetGeometry() as Clothoid;
+            Clothoid spiral = xmlSpiral.GetGeometry() as Clothoid;
             HzSegment segment;
             double station = double.IsNaN(xmlSpiral.StaStart) ? StaStart : xmlSpiral.StaStart;
             // With both radii finite the spiral lies between two curves and is written as a
@@ -220,7 +219,7 @@ namespace Formats.GSI
             // Each interior vertex of a multipoint line becomes a straight line. The first vertex
             // starts the element and the last vertex is left to the next element or the
             // end-of-project line.
-            MultipointLine geometry = ((XmlGeometry)xmlIrrLine).GetGeometry() as MultipointLine;
+            MultipointLine geometry = xmlIrrLine.GetGeometry() as MultipointLine;
             double station = double.IsNaN(xmlIrrLine.StaStart) ? StaStart : xmlIrrLine.StaStart;
             HzSegment segment = new HzSegment(_Units, Convert(station), Convert(geometry[0].X), Convert(geometry[0].Y));
             _HzWriter.WriteLine(segment.ToString(_Format));
@@ -277,7 +276,7 @@ namespace Formats.GSI
         /// </summary>
         private void WriteLastPoint(bool walked)
         {
-            ISegment segment = ((XmlGeometry)CurrentSegment).GetGeometry() as ISegment;
+            ISegment segment = CurrentSegment.GetGeometry() as ISegment;
             if (segment != null)
             {
                 Point3D endPoint = segment.PointEnd;

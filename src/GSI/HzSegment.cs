@@ -193,7 +193,7 @@ namespace Formats.GSI
             NumericGSI param = new NumericGSI(72, _Units, double.NaN) { Information = BlockGSI.EmptyInformation };
             // The WI 74 block is added only when Radius2 is set, which only CurveIn and CurveOut
             // do, so other lines keep the same block layout.
-            NumericGSI param2 = new NumericGSI(74, _Units, double.NaN) { Information = BlockGSI.EmptyInformation, Data = double.NaN };
+            NumericGSI param2 = new NumericGSI(74, _Units, double.NaN) { Information = BlockGSI.EmptyInformation };
             TextGSI crossSection = new TextGSI(73, CrossSection);
             NumericGSI offAxis = new NumericGSI(81, _Units, Easting) { InputMode = NumericGSI.ImputMode.Manual };
             NumericGSI offBase = new NumericGSI(82, _Units, Northing) { InputMode = NumericGSI.ImputMode.Manual };

@@ -56,7 +56,6 @@ namespace Formats.GSI
         /// <param name="value"></param>
         /// <returns></returns>
         public
-        new
         int Add(
             BlockGSI value)
         {
@@ -65,7 +64,6 @@ namespace Formats.GSI
 
         /// <param name="blocks"></param>
         public
-        new
         void Add(
             params BlockGSI[] blocks)
         {

@@ -203,7 +203,7 @@ namespace Formats.GSI
             {
                 StringInfo = Information;
                 if (StringInfo.Length>4)
-                    throw new ArgumentOutOfRangeException("Information", "Information string is greater than 4 chars");
+                    throw new ArgumentOutOfRangeException("Information", ExceptionMsg.InformationTooLarge);
             }
             else
                 StringInfo = new string(CharInfo);
@@ -221,7 +221,7 @@ namespace Formats.GSI
                 StringValue.Length > 16)
                 throw new ArgumentOutOfRangeException(
                     "Data",
-                    "Data record contains number too large to record in the current format.");
+                    ExceptionMsg.NumberTooLarge);
 
             // Output is two-digit WI, four information characters, sign, padded value and a
             // trailing space separator.

@@ -41,8 +41,7 @@ namespace Formats.GSI
             // Pads with leading zeros to the width of the format. Longer text is not cut, so it is
             // rejected below.
             string data = _Data.PadLeft((Format == DataLeng.GSI8 ? 8 : 16), '0');
-            // Format == 0 is GSI8.
-            if ((Format == 0 && data.Length > 8) || data.Length > 16)
+            if ((Format == DataLeng.GSI8 && data.Length > 8) || data.Length > 16)
                 throw new ArgumentOutOfRangeException("Data", data, ExceptionMsg.NumberTooLarge);
             string inform;
             // An empty information part is written as four dots, so every block keeps the same
