@@ -346,11 +346,11 @@ namespace Formats.Avance
          // tagged as horizontal geometry.
          if (xmlSpiral.SpiType != XmlSpiral.SpiralType.Clothoid)
          {
-            NoConvertibleGeometryException spiralType = new NoConvertibleGeometryException();
-            spiralType.Geometry = xmlSpiral.SpiType.ToString();
-            spiralType.Data.Add(NoConvertibleGeometryException.DataKey.DesignElement,
-                                NoConvertibleGeometryException.ElementDataValue.CoordGeom);
-            throw spiralType;
+            NoConvertibleGeometryException exception = new NoConvertibleGeometryException();
+            exception.Geometry = xmlSpiral.SpiType.ToString();
+            exception.Data.Add(NoConvertibleGeometryException.DataKey.DesignElement,
+                               NoConvertibleGeometryException.ElementDataValue.CoordGeom);
+            throw exception;
          }
 
          Clothoid spiral = xmlSpiral.GetGeometry() as Clothoid;
@@ -410,7 +410,7 @@ namespace Formats.Avance
       }
 
       /// <summary>
-      ///   Concludes the last <see cref="IHzElement" />, setting the chainage of the end of the line and writing it.
+      ///   Concludes the last <see cref="HzSegment" />, setting the chainage of the end of the line and writing it.
       /// </summary>
       /// <param name="chainage">
       ///   The chainage of the new element.
@@ -460,23 +460,21 @@ namespace Formats.Avance
                      );
                   break;
                case XmlProfAlign.Segment.Kind.Parabola:
-                  double chainage = Convert(profSegment.Chainage);
-                  double radius = Convert(profSegment.Parameter);
                   vtSegment = new VtSegment(
-                     chainage, 
+                     Convert(profSegment.Chainage),
                      Convert(profSegment.Height),
                      profSegment.Slope,
-                     radius, 
+                     Convert(profSegment.Parameter),
                      Convert(profSegment.Length));           
                   break;
                // Circular profile arcs cannot be written; export stops with an exception tagged as
                // a profile element.
                case XmlProfAlign.Segment.Kind.CircularArc:
-                  NoConvertibleGeometryException circularArc   = new NoConvertibleGeometryException();
-                  circularArc.Data.Add(NoConvertibleGeometryException.DataKey.DesignElement,
-                                       NoConvertibleGeometryException.ElementDataValue.Profile);
-                  circularArc.Geometry = XmlProfAlign.Segment.Kind.CircularArc.ToString();
-                  throw circularArc;
+                  NoConvertibleGeometryException exception = new NoConvertibleGeometryException();
+                  exception.Data.Add(NoConvertibleGeometryException.DataKey.DesignElement,
+                                     NoConvertibleGeometryException.ElementDataValue.Profile);
+                  exception.Geometry = XmlProfAlign.Segment.Kind.CircularArc.ToString();
+                  throw exception;
                default:
                   // Nothing to do
                   break;

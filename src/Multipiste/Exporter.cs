@@ -27,7 +27,7 @@ namespace Formats.Multipiste
         #region Overriden methods
         public override void Export(XmlGeometryCollection geometryCollection, Units.LinearUnit units)
         {
-            // Factor from metres into the chosen unit. It must be set before base.Export walks the
+            // Factor from the chosen unit into metres. It must be set before base.Export walks the
             // geometry, because every length passes through Convert.
             _ConversionFactor = Units.GetFactor(units, Units.LinearUnit.Meter);
 
@@ -493,8 +493,7 @@ namespace Formats.Multipiste
                 length = 0.001;
             }
 
-            double  slope = 0;
-            slope = 100 * (height - lastHeight) / length;
+            double  slope = 100 * (height - lastHeight) / length;
             lastOffset = offset;
             lastHeight = height;
 
