@@ -217,8 +217,8 @@ namespace Formats.Avance
       }
 
       /// <summary>
-      /// Writes the element still held in _LastSegment, whose length is only known now, and then
-      /// resets the per-alignment state.
+      /// Writes the element still held in _LastSegment, whose length is only known now. The finally
+      /// block in onAlignment then resets the per-alignment state.
       /// </summary>
       protected override void onAlignmentEnd(XmlAlignment alignment)
       {
@@ -265,10 +265,6 @@ namespace Formats.Avance
                }
             }
          }
-         // Reset so the next alignment does not compute its first length from this alignment's
-         // chainage.
-         _LastChainage = Double.NaN;
-         _LastSegment = null;
       }
 
       /// <summary>
